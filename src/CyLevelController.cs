@@ -9,11 +9,15 @@ public class CyLevelController : MonoBehaviour
 
     private float _elapsedSeconds;
     private bool _isLevelStarted;
-    private bool _isGameBlockConfig;
 
     public CyLevelDesc CurrentLevelDesc { get; private set; }
     public CyPhaseId CurrentPhase { get; private set; }
     public CyLevelFormat.Header CurrentLevelHeader { get; private set; }
+
+    /// <summary>
+    /// Whether the level shows its blocks as played rather than as a menu background.
+    /// </summary>
+    public bool IsGameBlockConfig { get; private set; }
 
     public CyTimeScore ElapsedTime { get { return new CyTimeScore(_elapsedSeconds); } }
 
@@ -25,20 +29,14 @@ public class CyLevelController : MonoBehaviour
         CurrentPhase = phase;
     }
 
-    /// <summary>
-    /// The level's blocks as a menu background.
-    /// </summary>
     public void LoadMenuBlockConfig()
     {
-        _isGameBlockConfig = false;
+        IsGameBlockConfig = false;
     }
 
-    /// <summary>
-    /// The level's blocks as they are played.
-    /// </summary>
     public void LoadGameBlockConfig()
     {
-        _isGameBlockConfig = true;
+        IsGameBlockConfig = true;
     }
 
     /// <summary>

@@ -10,6 +10,7 @@ public static class CyUiUtil
     private const string STORE_PAGE_URL = "market://details?id=com.cy.game";
     private const float PROGRESS_GOAL_SECONDS = 60.0f;
     private const float ROTATION_ICON_SCALE = 1.3f;
+    private const float PRESS_SCALE = 1.1f;
 
     public static bool CheckSelectButton()
     {
@@ -34,14 +35,12 @@ public static class CyUiUtil
         return navGroup.Find(widget => widget.gameObject == UICamera.selectedObject);
     }
 
+    /// <summary>
+    /// The pressed button pops up and settles back to its size.
+    /// </summary>
     public static void PlayWidgetPressAnimation(Uzu.UiWidget widget)
     {
-        TweenScale tween = widget.GetComponent<TweenScale>();
-        if (tween != null)
-        {
-            tween.Reset();
-            tween.enabled = true;
-        }
+        PlayScaleTween(widget, Vector3.one * PRESS_SCALE, Vector3.one, null);
     }
 
     public static void SetLeaderboardIcon(UISprite sprite)
@@ -75,9 +74,9 @@ public static class CyUiUtil
         PlayScaleTween(sprite, sprite.cachedTransform.localScale, Vector3.one, null);
     }
 
-    private static void PlayScaleTween(UISprite sprite, Vector3 from, Vector3 to, Action onDone)
+    private static void PlayScaleTween(Component widget, Vector3 from, Vector3 to, Action onDone)
     {
-        TweenScale tween = sprite.GetComponent<TweenScale>();
+        TweenScale tween = widget.GetComponent<TweenScale>();
         tween.from = from;
         tween.to = to;
         tween.SetOnFinished(onDone);

@@ -112,4 +112,30 @@ public class RuleTests : GameTest
         Assert.Contains("label Label: DISPLAY: FULLSCREEN", screen);
         Assert.Contains("label Label: SOUND: ON", screen);
     }
+
+    [Fact]
+    public void KeyboardSelectionPressesTheSelectedButtonAndTheDialogsFirst()
+    {
+        Start();
+        Do("key Return", "wait 0.5");
+        Assert.DoesNotContain("dialog:", Screen());
+
+        Do("select Button-Options", "key Return", "wait 0.5");
+        Assert.Contains("panel: Panel-Options", Screen());
+    }
+
+    [Fact]
+    public void LevelSelectTurnsFaceCamOffInTheBackgroundAndAsksAgainOnReturn()
+    {
+        StartAtMainMenu();
+        CyMain.Prefs.SetRecordReplayEnabled(true);
+        CyMain.Prefs.SetRecordFaceCamEnabled(true);
+        Do("press Button-Play", "wait 0.5");
+        Assert.True(CyRecordingService.IsFaceCamEnabled());
+
+        Do("pause");
+        Assert.False(CyRecordingService.IsFaceCamEnabled());
+        Do("resume");
+        Assert.True(CyRecordingService.IsFaceCamEnabled());
+    }
 }

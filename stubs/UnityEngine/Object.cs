@@ -26,8 +26,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
         public T GetComponentInParent<T>() where T : class { return gameObject.GetComponentInParent<T>(); }
 
-        public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
-
         public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
             gameObject.BroadcastMessage(methodName, options);
@@ -252,13 +250,6 @@ namespace UnityEngine
                     EngineLoop.Roots.Add(gameObject);
                 }
             }
-        }
-
-        public int childCount { get { return _children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return _children[index];
         }
 
         /// <summary>
