@@ -100,15 +100,12 @@ public static class GameScene
 
         // A field named after one of the panel's buttons (_editButton, Button-Edit) is that button.
         string childName = field.Name.TrimStart('_');
-        GameObject child = null;
-        foreach (Transform button in panelObject.transform)
+        Transform button = null;
+        if (childName.EndsWith("Button"))
         {
-            if (childName.EndsWith("Button") && string.Equals(button.name, "Button-" + childName.Replace("Button", string.Empty), StringComparison.OrdinalIgnoreCase))
-            {
-                child = button.gameObject;
-            }
+            button = panelObject.transform.FindChild("Button-" + char.ToUpperInvariant(childName[0]) + childName.Substring(1, childName.Length - 7));
         }
-        child = child ?? AddChild(panelObject, childName);
+        GameObject child = button != null ? button.gameObject : AddChild(panelObject, childName);
         if (field.FieldType == typeof(GameObject))
         {
             return child;
@@ -162,9 +159,10 @@ public static class GameScene
                 }
                 break;
             case "key":
-                Input.SetKey(Enum.Parse<KeyCode>(argument), true);
+                KeyCode key = Enum.Parse<KeyCode>(argument);
+                Input.SetKey(key, true);
                 EngineLoop.RunFrame(FRAME_TIME);
-                Input.SetKey(Enum.Parse<KeyCode>(argument), false);
+                Input.SetKey(key, false);
                 break;
             case "hold":
             case "release":

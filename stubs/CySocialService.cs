@@ -24,11 +24,10 @@ public class CySocialService
 
     private void Post(string site, string levelName, CyTimeScore time, Action<bool> onDone)
     {
-        bool isPosted = _isSignedIn && !CyGameService.IsOffline;
-        if (isPosted)
+        if (_isSignedIn)
         {
             Debug.Log(site + ": I lasted " + time.AsString + " seconds on " + levelName + "!");
         }
-        onDone(isPosted);
+        onDone(_isSignedIn);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -112,13 +113,9 @@ namespace BlkEdit
             {
                 return;
             }
-            List<string> found = new List<string>(Directory.GetFiles(UserFileRootPath, "*." + BlockFormat.Extension));
-            found.Sort((a, b) =>
-            {
-                int byTime = File.GetCreationTimeUtc(a).CompareTo(File.GetCreationTimeUtc(b));
-                return byTime != 0 ? byTime : string.CompareOrdinal(a, b);
-            });
-            paths.AddRange(found);
+            paths.AddRange(Directory.GetFiles(UserFileRootPath, "*." + BlockFormat.Extension)
+                .OrderBy(File.GetCreationTimeUtc)
+                .ThenBy(path => path, StringComparer.Ordinal));
         }
     }
 }
