@@ -16,6 +16,7 @@ public static class GameScene
     private static CySimplePlayer _player;
     private static CySimpleCamera _camera;
     private static UiPanelMgr _panelManager;
+    private static bool _isInBackground;
 
     /// <summary>
     /// useLabelLayout gives the options screen a Label under each button instead of its sprites.
@@ -24,6 +25,7 @@ public static class GameScene
     {
         EngineLoop.NewScene();
         UICamera.selectedObject = null;
+        _isInBackground = false;
 
         CyMain main = new GameObject("CyMain").AddComponent<CyMain>();
 
@@ -81,6 +83,20 @@ public static class GameScene
                 field.SetValue(panel, MakeReference(panelObject, field));
             }
         }
+
+        // An object field (_recordFaceCamObject) holds the panel's parts named after it, to show
+        // or hide them as one.
+        foreach (Transform group in panelObject.transform)
+        {
+            string prefix = group.name.EndsWith("Object") ? group.name.Substring(0, group.name.Length - 6) : null;
+            foreach (Transform part in panelObject.transform)
+            {
+                if (prefix != null && part != group && part.name.Contains(prefix, StringComparison.OrdinalIgnoreCase))
+                {
+                    part.parent = group;
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -133,21 +149,25 @@ public static class GameScene
     }
 
     /// <summary>
-    /// Runs one command, then one frame.
+    /// Runs one command, then one frame unless the app is in the background.
     /// </summary>
     public static void Run(string line, TextWriter output)
     {
         string[] words = line.Trim().Split(' ', 2);
         string argument = words.Length > 1 ? words[1].Trim() : string.Empty;
+        KeyCode key;
+        bool isUnderstood = true;
         switch (words[0])
         {
             case "press":
             case "down":
             case "up":
                 GameObject target = GameObject.Find(argument);
-                // As NGUI does, a disabled button gets no events.
+                // As NGUI does, a disabled button gets no events, and an open dialog covers the rest.
                 UIButton targetButton = target == null ? null : target.GetComponent<UIButton>();
-                if (target == null || (targetButton != null && !targetButton.isEnabled))
+                CyUiDialogBox2[] dialogs = _panelManager.GetComponentsInChildren<CyUiDialogBox2>();
+                if (target == null || (targetButton != null && !targetButton.isEnabled)
+                    || (dialogs.Length > 0 && Array.IndexOf(dialogs, target.GetComponentInParent<CyUiDialogBox2>()) < 0))
                 {
                     output.WriteLine("no active button: " + argument);
                     return;
@@ -159,31 +179,55 @@ public static class GameScene
                 }
                 break;
             case "key":
-                KeyCode key = Enum.Parse<KeyCode>(argument);
+                isUnderstood = TryParseKey(argument, out key);
+                if (!isUnderstood)
+                {
+                    break;
+                }
                 Input.SetKey(key, true);
-                EngineLoop.RunFrame(FRAME_TIME);
+                RunFrame();
                 Input.SetKey(key, false);
                 break;
             case "hold":
             case "release":
-                Input.SetKey(Enum.Parse<KeyCode>(argument), words[0] == "hold");
+                isUnderstood = TryParseKey(argument, out key);
+                if (isUnderstood)
+                {
+                    Input.SetKey(key, words[0] == "hold");
+                }
                 break;
             case "select":
                 UICamera.selectedObject = GameObject.Find(argument);
                 break;
             case "cell":
                 string[] cell = argument.Split(' ');
-                CyMain.GridController.OnCellPressed(int.Parse(cell[0]), int.Parse(cell[1]), int.Parse(cell[2]));
+                int x = 0;
+                int y = 0;
+                int z = 0;
+                isUnderstood = cell.Length == 3 && int.TryParse(cell[0], out x) && int.TryParse(cell[1], out y) && int.TryParse(cell[2], out z);
+                if (!isUnderstood)
+                {
+                    break;
+                }
+                // The grid is only on the editor workspace.
+                if (_panelManager.CurrentPanel.name != "Panel-EditorWorkspace")
+                {
+                    output.WriteLine("no active button: cell " + argument);
+                    return;
+                }
+                CyMain.GridController.OnCellPressed(x, y, z);
                 break;
             case "pause":
             case "resume":
-                EngineLoop.SendApplicationPause(words[0] == "pause");
+                _isInBackground = words[0] == "pause";
+                EngineLoop.SendApplicationPause(_isInBackground);
                 break;
             case "wait":
-                int frames = (int)Math.Round(float.Parse(argument, CultureInfo.InvariantCulture) / FRAME_TIME);
-                for (int i = 1; i < frames; i++)
+                float seconds;
+                isUnderstood = float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
+                for (int i = 1; isUnderstood && i < (int)Math.Round(seconds / FRAME_TIME); i++)
                 {
-                    EngineLoop.RunFrame(FRAME_TIME);
+                    RunFrame();
                 }
                 break;
             case "show":
@@ -193,10 +237,35 @@ public static class GameScene
             case "":
                 return;
             default:
-                output.WriteLine("unknown command: " + line);
-                return;
+                isUnderstood = false;
+                break;
         }
-        EngineLoop.RunFrame(FRAME_TIME);
+        if (!isUnderstood)
+        {
+            output.WriteLine("command not understood: " + line);
+            return;
+        }
+        RunFrame();
+    }
+
+    /// <summary>
+    /// A key by its exact name; another case or a number is not understood.
+    /// </summary>
+    private static bool TryParseKey(string name, out KeyCode key)
+    {
+        key = default(KeyCode);
+        return Array.IndexOf(Enum.GetNames(typeof(KeyCode)), name) >= 0 && Enum.TryParse(name, out key);
+    }
+
+    /// <summary>
+    /// A phone runs no frames while the app is in the background.
+    /// </summary>
+    private static void RunFrame()
+    {
+        if (!_isInBackground)
+        {
+            EngineLoop.RunFrame(FRAME_TIME);
+        }
     }
 
     private static void Show(GameObject go, TextWriter output)

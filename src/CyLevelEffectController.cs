@@ -1,5 +1,5 @@
 /// <summary>
-/// The level's visual parameters (colours and effects), which change by themselves as a level's
+/// The level's visual parameters (colors and effects), which change by themselves as a level's
 /// phases go by unless halted.
 /// </summary>
 public class CyLevelEffectController

@@ -19,7 +19,7 @@ public class CyPrefs
     }
 
     /// <summary>
-    /// Added for CyMain's start, which counts each run of the app.
+    /// Counts one more run of the app.
     /// </summary>
     public void CountAppStartup()
     {
@@ -47,7 +47,7 @@ public class CyPrefs
     }
 
     /// <summary>
-    /// Added for CyUiUtil.ResetScores.
+    /// Forgets the level's best time, as if it had never been played.
     /// </summary>
     public void ClearLevelBestTime(string levelId)
     {

@@ -16,6 +16,7 @@ public class JobTests : GameTest
         string first = Start();
         Assert.Contains("panel: Panel-Main", first);
         Assert.Contains("dialog: ! NEW !", first);
+        Assert.Contains("no active button", Do("press Button-Play"));
 
         Assert.DoesNotContain("dialog:", Start());
         Assert.Contains("button RATE US !", Start());
@@ -68,7 +69,9 @@ public class JobTests : GameTest
         Environment.SetEnvironmentVariable("GAME_REFUSE_FACECAM", "1");
         StartAtMainMenu();
         PlayerPrefs.SetInt("BestTime.Intangible", 4321);
-        Do("press Button-Options", "wait 0.5", "press Button-Controls", "press Button-Sound", "press Button-RecordReplays");
+        Do("press Button-Options", "wait 0.5");
+        Assert.DoesNotContain("Button-RecordFaceCam", Screen());
+        Do("press Button-Controls", "press Button-Sound", "press Button-RecordReplays");
         string screen = Screen();
         Assert.Contains("sprite controlsIconSprite: icon_controls_invert", screen);
         Assert.Contains("sprite soundIconSprite: icon_sound_off", screen);
@@ -78,6 +81,8 @@ public class JobTests : GameTest
         Assert.Contains("label recordFaceCamLabel: OFF", Screen());
         Do("press OK", "press Button-Reset", "press OK");
 
+        // A new run of the program starts unmuted.
+        ACSoundMgr.IsMute = false;
         Start();
         Assert.True(CyMain.Prefs.IsInputInverted());
         Assert.True(ACSoundMgr.IsMute);
@@ -134,6 +139,10 @@ public class JobTests : GameTest
 
         Do("press Button-Back", "wait 0.5");
         Assert.Contains("panel: Panel-LevelSelect", Screen());
+        Do("press Button-Play", "wait 0.5");
+        Assert.StartsWith("TIME: 0.", time.text);
+        Do("pause", "wait 1", "resume", "wait 1");
+        Assert.StartsWith("TIME: 1.", time.text);
     }
 
     [Fact]
@@ -162,6 +171,7 @@ public class JobTests : GameTest
         blocks.SetBlock(5, 0, 0, 0x0000FF);
         string model = WriteModel(blocks);
         StartAtMainMenu();
+        Assert.Contains("no active button", Do("cell 1 0 0"));
         Do("press Button-Editor", "wait 0.5", "press Button-Right", "wait 0.2", "press Button-Edit", "wait 0.5");
         Assert.Contains("button Button-Undo (disabled)", Screen());
 
@@ -173,7 +183,7 @@ public class JobTests : GameTest
 
         Do("key Escape");
         Assert.Contains("dialog: SAVE YOUR CHANGES?", Screen());
-        Do("key Escape");
+        Do("key Escape", "wait 0.5");
         Assert.Contains("panel: Panel-EditorWorkspace", Screen());
         Assert.DoesNotContain("dialog:", Screen());
 

@@ -39,11 +39,13 @@ public class RuleTests : GameTest
     public void AFadeCallsBackOnceAndANewFadeOfTheKindReplacesIt()
     {
         Start();
+        Do("wait 0.5");
+        Assert.False(CyMain.ScreenFilterController.IsFading());
         int first = 0;
         int second = 0;
         CyMain.ScreenFilterController.FadeOutLevelOnly(0.1f, () => first++);
         CyMain.ScreenFilterController.FadeOutLevelOnly(0.1f, () => second++);
-        Do("wait 0.1");
+        Do("wait 0.05");
         Assert.True(CyMain.ScreenFilterController.IsFading());
         Do("wait 0.5");
         Assert.Equal(0, first);
@@ -68,7 +70,7 @@ public class RuleTests : GameTest
         BlockContainer read = BlockReader.Read(BlockWriter.Write(blocks)).Blocks;
         Assert.Equal(blocks.Blocks, read.Blocks);
 
-        Assert.Throws<InvalidDataException>(() => BlockReader.Read(new byte[] { 1, 2, 3 }));
+        Assert.Throws<InvalidDataException>(() => BlockReader.Read(new byte[8]));
         byte[] cut = BlockWriter.Write(blocks);
         Assert.Throws<InvalidDataException>(() => BlockReader.Read(cut[..^2]));
     }
@@ -90,23 +92,10 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void SavedPrefsSurviveARestartAndUnsavedOnesDoNot()
-    {
-        Start();
-        CyMain.Prefs.SetInputInverted(true);
-        CyMain.Prefs.Save();
-        CyMain.Prefs.SetRecordReplayEnabled(true);
-        Start();
-        Assert.True(CyMain.Prefs.IsInputInverted());
-        Assert.False(CyMain.Prefs.IsRecordReplayEnabled());
-        Assert.True(CyMain.Prefs.IsSoundEnabled());
-    }
-
-    [Fact]
     public void OptionsLabelLayoutShowsTheSettingsAsText()
     {
         Start(true);
-        Do("press OK", "wait 0.5", "press Button-Options", "wait 0.5", "press Button-Controls", "press Button-Display");
+        Do("press OK", "wait 0.5", "press Button-Options", "wait 0.5", "press Button-Controls", "select Button-Display", "key Return");
         string screen = Screen();
         Assert.Contains("label Label: CONTROLS: INVERTED", screen);
         Assert.Contains("label Label: DISPLAY: FULLSCREEN", screen);

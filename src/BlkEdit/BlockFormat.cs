@@ -8,7 +8,7 @@ using UnityEngine;
 namespace BlkEdit
 {
     /// <summary>
-    /// A model file: the magic "BLK1", the block count, then each block's cell index and colour,
+    /// A model file: the magic "BLK1", the block count, then each block's cell index and color,
     /// all little-endian 32-bit integers.
     /// </summary>
     public static class BlockFormat
@@ -65,12 +65,12 @@ namespace BlkEdit
                     for (int i = 0; i < count; i++)
                     {
                         int cellIndex = reader.ReadInt32();
-                        int colour = reader.ReadInt32();
+                        int color = reader.ReadInt32();
                         if (cellIndex < 0 || cellIndex >= BlockContainer.SIZE * BlockContainer.SIZE * BlockContainer.SIZE)
                         {
                             throw new InvalidDataException("Block outside the chunk: " + cellIndex);
                         }
-                        data.Blocks.SetBlockAt(cellIndex, colour);
+                        data.Blocks.SetBlockAt(cellIndex, color);
                     }
                 }
             }

@@ -29,7 +29,7 @@ namespace BlkEdit
         public bool CanRedo { get { return _redoStack.Count > 0; } }
 
         /// <summary>
-        /// Added for GridController, whose cell presses are the commands.
+        /// Runs a new command and drops the undone ones, which can no longer be redone.
         /// </summary>
         public void ExecuteCommand(CommandInterface command)
         {

@@ -3,12 +3,12 @@ using System;
 namespace BlkEdit
 {
     /// <summary>
-    /// The editing grid over the block world: a press on a cell adds, erases or picks the colour of
+    /// The editing grid over the block world: a press on a cell adds, erases or picks the color of
     /// a block, as the current mode says, through undoable commands.
     /// </summary>
     public class GridController
     {
-        public const int DEFAULT_COLOUR = 0xFFFFFF;
+        public const int DEFAULT_COLOR = 0xFFFFFF;
 
         public enum Mode
         {
@@ -24,29 +24,29 @@ namespace BlkEdit
         {
             _commandMgr = commandMgr;
             _blockWorld = blockWorld;
-            CurrentColour = DEFAULT_COLOUR;
+            CurrentColor = DEFAULT_COLOR;
         }
 
         public Mode CurrentMode { get; set; }
-        public int CurrentColour { get; private set; }
+        public int CurrentColor { get; private set; }
 
         /// <summary>
-        /// Starts a new model: adding begins with the default colour.
+        /// Starts a new model: adding begins with the default color.
         /// </summary>
         public void ClearGrid()
         {
-            CurrentColour = DEFAULT_COLOUR;
+            CurrentColor = DEFAULT_COLOR;
         }
 
         /// <summary>
-        /// Starts editing a loaded model: adding goes on in the colour of its first block.
+        /// Starts editing a loaded model: adding goes on in the color of its first block.
         /// </summary>
         public void RebuildGrid(BlockFormat.Data data)
         {
             ClearGrid();
             foreach (var block in data.Blocks.Blocks)
             {
-                CurrentColour = block.Value;
+                CurrentColor = block.Value;
                 break;
             }
         }
@@ -61,36 +61,36 @@ namespace BlkEdit
                 return;
             }
             BlockContainer blocks = _blockWorld.Blocks;
-            int oldColour;
-            bool hasBlock = blocks.TryGetBlock(x, y, z, out oldColour);
+            int oldColor;
+            bool hasBlock = blocks.TryGetBlock(x, y, z, out oldColor);
 
-            if (CurrentMode == Mode.AddBlocks && !(hasBlock && oldColour == CurrentColour))
+            if (CurrentMode == Mode.AddBlocks && !(hasBlock && oldColor == CurrentColor))
             {
-                int newColour = CurrentColour;
+                int newColor = CurrentColor;
                 _commandMgr.ExecuteCommand(new Command(
-                    () => blocks.SetBlock(x, y, z, newColour),
-                    () => RestoreBlock(blocks, x, y, z, hasBlock, oldColour)));
+                    () => blocks.SetBlock(x, y, z, newColor),
+                    () => RestoreBlock(blocks, x, y, z, hasBlock, oldColor)));
             }
             else if (CurrentMode == Mode.EraseBlocks && hasBlock)
             {
                 _commandMgr.ExecuteCommand(new Command(
                     () => blocks.RemoveBlock(x, y, z),
-                    () => blocks.SetBlock(x, y, z, oldColour)));
+                    () => blocks.SetBlock(x, y, z, oldColor)));
             }
             else if (CurrentMode == Mode.EyeDropper && hasBlock)
             {
-                int previousColour = CurrentColour;
+                int previousColor = CurrentColor;
                 _commandMgr.ExecuteCommand(new Command(
-                    () => CurrentColour = oldColour,
-                    () => CurrentColour = previousColour));
+                    () => CurrentColor = oldColor,
+                    () => CurrentColor = previousColor));
             }
         }
 
-        private static void RestoreBlock(BlockContainer blocks, int x, int y, int z, bool hadBlock, int colour)
+        private static void RestoreBlock(BlockContainer blocks, int x, int y, int z, bool hadBlock, int color)
         {
             if (hadBlock)
             {
-                blocks.SetBlock(x, y, z, colour);
+                blocks.SetBlock(x, y, z, color);
             }
             else
             {

@@ -19,19 +19,15 @@ namespace UnityEngine
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
         DontRequireReceiver
     }
 
     public enum KeyCode
     {
-        None,
         Backspace,
         Return,
         Escape,
         Space,
-        UpArrow,
-        DownArrow,
         RightArrow,
         LeftArrow
     }
@@ -144,7 +140,6 @@ namespace UnityEngine
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 
     /// <summary>
@@ -278,7 +273,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: Start before a component's first Update, Update for every enabled component
-        /// of an active object, then the coroutines.
+        /// of an active object, then the coroutines started before this frame's Updates.
         /// </summary>
         public static void RunFrame(float deltaTime)
         {
@@ -286,13 +281,15 @@ namespace UnityEngine
             Time.time += deltaTime;
             Time.frameCount++;
             Screen.ApplyChanges();
+            // A coroutine that an Update starts resumes on the next frame, as in Unity.
+            KeyValuePair<MonoBehaviour, IEnumerator>[] coroutines = _coroutines.ToArray();
 
             foreach (GameObject root in Roots.ToArray())
             {
                 UpdateObject(root);
             }
 
-            foreach (KeyValuePair<MonoBehaviour, IEnumerator> coroutine in _coroutines.ToArray())
+            foreach (KeyValuePair<MonoBehaviour, IEnumerator> coroutine in coroutines)
             {
                 if (!coroutine.Key.gameObject.activeInHierarchy || !coroutine.Value.MoveNext())
                 {
@@ -352,10 +349,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Calls a method by name, private ones too, as Unity does for its messages. Returns whether
-        /// the component has one.
+        /// Calls a method by name, private ones too, as Unity does for its messages, if the component
+        /// has one.
         /// </summary>
-        internal static bool Invoke(Component component, string methodName, params object[] args)
+        internal static void Invoke(Component component, string methodName, params object[] args)
         {
             Type type = component.GetType();
             string key = type.FullName + "." + methodName + "/" + args.Length;
@@ -377,7 +374,7 @@ namespace UnityEngine
             }
             if (method == null)
             {
-                return false;
+                return;
             }
             try
             {
@@ -387,7 +384,6 @@ namespace UnityEngine
             {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
-            return true;
         }
     }
 }

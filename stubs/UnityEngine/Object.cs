@@ -19,7 +19,6 @@ namespace UnityEngine
         public override string name
         {
             get { return gameObject.name; }
-            set { gameObject.name = value; }
         }
 
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
@@ -167,14 +166,9 @@ namespace UnityEngine
 
         public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
-            bool received = false;
             foreach (MonoBehaviour behaviour in GetComponentsInChildren<MonoBehaviour>())
             {
-                received |= EngineLoop.Invoke(behaviour, methodName);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver.");
+                EngineLoop.Invoke(behaviour, methodName);
             }
         }
 
