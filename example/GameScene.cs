@@ -88,10 +88,14 @@ public static class GameScene
         // or hide them as one.
         foreach (Transform group in panelObject.transform)
         {
-            string prefix = group.name.EndsWith("Object") ? group.name.Substring(0, group.name.Length - 6) : null;
+            if (!group.name.EndsWith("Object"))
+            {
+                continue;
+            }
+            string prefix = group.name.Substring(0, group.name.Length - 6);
             foreach (Transform part in panelObject.transform)
             {
-                if (prefix != null && part != group && part.name.Contains(prefix, StringComparison.OrdinalIgnoreCase))
+                if (part != group && part.name.Contains(prefix, StringComparison.OrdinalIgnoreCase))
                 {
                     part.parent = group;
                 }
@@ -225,7 +229,8 @@ public static class GameScene
             case "wait":
                 float seconds;
                 isUnderstood = float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
-                for (int i = 1; isUnderstood && i < (int)Math.Round(seconds / FRAME_TIME); i++)
+                int frames = isUnderstood ? (int)Math.Round(seconds / FRAME_TIME) : 0;
+                for (int i = 1; i < frames; i++)
                 {
                     RunFrame();
                 }
