@@ -108,7 +108,11 @@ public class JobTests : GameTest
         Do("hold RightArrow", "wait 0.3", "release RightArrow", "wait 0.2");
         Assert.Contains("label levelLabel: LEVEL 3", Screen());
 
-        Do("press Button-Play", "wait 0.5");
+        // Return during the fade back to the main menu starts no game.
+        Do("key Escape", "key Return", "wait 0.5");
+        Assert.Contains("panel: Panel-Main", Screen());
+
+        Do("press Button-Play", "wait 0.5", "press Button-Play", "wait 0.5");
         Assert.Contains("panel: Panel-GameMode", Screen());
     }
 

@@ -53,6 +53,9 @@ public class CyUiPanelEditorSelect : UiPanel
     private FixedList<ImpulseType> _impulses = new FixedList<ImpulseType>((int)ImpulseType.ImpulseCount);
 
     private float _elapsedTime = 0.0f;
+    // Directions held by the on-screen arrow buttons; only their release removes them.
+    private bool _isLeftButtonHeld = false;
+    private bool _isRightButtonHeld = false;
 
     // Temp.
     [SerializeField]
@@ -159,9 +162,9 @@ public class CyUiPanelEditorSelect : UiPanel
                 PreviousModel();
             }
 
-            // Also releases on !GetKey so a key-up missed while a dialog blocked updates cannot
-            // leave the impulse stuck.
-            if (CyMain.GameInput.GetKeyUp_Left() || !CyMain.GameInput.GetKey_Left())
+            // Also releases on !GetKey, unless an arrow button holds the direction, so a key-up
+            // missed while a dialog blocked updates cannot leave the impulse stuck.
+            if (CyMain.GameInput.GetKeyUp_Left() || (!CyMain.GameInput.GetKey_Left() && !_isLeftButtonHeld))
             {
                 RemoveImpulse(ImpulseType.ImpulseLeft);
             }
@@ -171,13 +174,13 @@ public class CyUiPanelEditorSelect : UiPanel
                 AddImpulse(ImpulseType.ImpulseRight);
                 NextModel();
             }
-            if (CyMain.GameInput.GetKeyUp_Right() || !CyMain.GameInput.GetKey_Right())
+            if (CyMain.GameInput.GetKeyUp_Right() || (!CyMain.GameInput.GetKey_Right() && !_isRightButtonHeld))
             {
                 RemoveImpulse(ImpulseType.ImpulseRight);
             }
         }
 
-        if (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton())
+        if (!CyMain.ScreenFilterController.IsFading() && (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton()))
         {
             BackToMainMenu();
         }
@@ -264,10 +267,12 @@ public class CyUiPanelEditorSelect : UiPanel
                 break;
 
             case BUTTON_ID_LEFT:
+                _isLeftButtonHeld = true;
                 AddImpulse(ImpulseType.ImpulseLeft);
                 PreviousModel();
                 break;
             case BUTTON_ID_RIGHT:
+                _isRightButtonHeld = true;
                 AddImpulse(ImpulseType.ImpulseRight);
                 NextModel();
                 break;
@@ -279,9 +284,11 @@ public class CyUiPanelEditorSelect : UiPanel
         switch (widget.name)
         {
             case BUTTON_ID_LEFT:
+                _isLeftButtonHeld = false;
                 RemoveImpulse(ImpulseType.ImpulseLeft);
                 break;
             case BUTTON_ID_RIGHT:
+                _isRightButtonHeld = false;
                 RemoveImpulse(ImpulseType.ImpulseRight);
                 break;
         }

@@ -209,7 +209,7 @@ public class CyUiPanelEditorWorkspace : UiPanel
             return;
         }
 
-        if (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton())
+        if (!CyMain.ScreenFilterController.IsFading() && (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton()))
         {
             DoQuit();
         }

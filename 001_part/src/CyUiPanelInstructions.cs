@@ -64,9 +64,9 @@ public class CyUiPanelInstructions : Uzu.UiPanel
 
     public override void OnUpdate()
     {
-        // Unlike the press handler, this path is not gated by IsFading, so a key press during a
-        // fade starts another fade-out.
-        if (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton()) {
+        // Gated by IsFading like the press handler, so a key press during a fade starts no other
+        // fade-out.
+        if (!CyMain.ScreenFilterController.IsFading() && (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton())) {
             BackToMainMenu();
         }
     }

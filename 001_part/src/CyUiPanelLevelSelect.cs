@@ -33,6 +33,9 @@ public class CyUiPanelLevelSelect : Uzu.UiPanel
     private CyUiNavHelper _navHelper;
     private int _currentLevelIndex;
     private float _elapsedTime;
+    // Directions held by the on-screen arrow buttons; only their release removes them.
+    private bool _isLeftButtonHeld;
+    private bool _isRightButtonHeld;
 
     /// <summary>
     /// Held scroll directions, most recent at index 0; capacity equals the number of directions,
@@ -148,9 +151,9 @@ public class CyUiPanelLevelSelect : Uzu.UiPanel
                 PreviousLevel();
             }
 
-            // Also removes the direction when the key is no longer held, so a missed key-up cannot
-            // leave it scrolling forever.
-            if (CyMain.GameInput.GetKeyUp_Left() || !CyMain.GameInput.GetKey_Left())
+            // Also removes the direction when the key is no longer held and no arrow button holds
+            // it, so a missed key-up cannot leave it scrolling forever.
+            if (CyMain.GameInput.GetKeyUp_Left() || (!CyMain.GameInput.GetKey_Left() && !_isLeftButtonHeld))
             {
                 RemoveImpulse(ImpulseType.ImpulseLeft);
             }
@@ -161,17 +164,17 @@ public class CyUiPanelLevelSelect : Uzu.UiPanel
                 NextLevel();
             }
 
-            if (CyMain.GameInput.GetKeyUp_Right() || !CyMain.GameInput.GetKey_Right())
+            if (CyMain.GameInput.GetKeyUp_Right() || (!CyMain.GameInput.GetKey_Right() && !_isRightButtonHeld))
             {
                 RemoveImpulse(ImpulseType.ImpulseRight);
             }
         }
 
-        if (CyUiUtil.CheckSelectButton()) {
+        if (!CyMain.ScreenFilterController.IsFading() && CyUiUtil.CheckSelectButton()) {
             PlaySelectedLevel();
         }
 
-        if (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton()) {
+        if (!CyMain.ScreenFilterController.IsFading() && (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton())) {
             BackToMainMenu();
         }
 
@@ -235,10 +238,12 @@ public class CyUiPanelLevelSelect : Uzu.UiPanel
                 PlaySelectedLevel();
                 break;
             case BUTTON_ID_LEFT:
+                _isLeftButtonHeld = true;
                 AddImpulse(ImpulseType.ImpulseLeft);
                 PreviousLevel();
                 break;
             case BUTTON_ID_RIGHT:
+                _isRightButtonHeld = true;
                 AddImpulse(ImpulseType.ImpulseRight);
                 NextLevel();
                 break;
@@ -270,9 +275,11 @@ public class CyUiPanelLevelSelect : Uzu.UiPanel
         switch (widget.name)
         {
             case BUTTON_ID_LEFT:
+                _isLeftButtonHeld = false;
                 RemoveImpulse(ImpulseType.ImpulseLeft);
                 break;
             case BUTTON_ID_RIGHT:
+                _isRightButtonHeld = false;
                 RemoveImpulse(ImpulseType.ImpulseRight);
                 break;
         }

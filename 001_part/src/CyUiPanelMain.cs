@@ -231,7 +231,7 @@ public class CyUiPanelMain : UiPanel
     }
 
     // Back or cancel on the main menu asks to quit the app instead of going to another panel.
-    if (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton())
+    if (!CyMain.ScreenFilterController.IsFading() && (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton()))
     {
       ACSoundMgr.PlaySoundClip("UIButtonBackward", false, 0.0f);
       CyUiUtil.ShowQuitAppDialog(_quitDialog, OnDialogOpen, OnQuitDialogClose);

@@ -381,7 +381,7 @@ public class CyUiPanelOptions : UiPanel
     }
 
     // Back or cancel here returns to the main menu, with the same fade as the Back button.
-    if (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton())
+    if (!CyMain.ScreenFilterController.IsFading() && (CyUiUtil.CheckBackButton() || CyUiUtil.CheckCancelButton()))
     {
       BackToMainMenu();
     }
